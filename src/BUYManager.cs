@@ -1,0 +1,112 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using System;
+using UnityEngine.UI;
+
+[Serializable]
+public class BuyMug
+{
+    public int id;
+    public int index;
+    public string language;
+    public string start_date;
+    public string end_date;
+    public string Url;
+    public string Img;
+}
+
+[Serializable]
+public class BuyMug1
+{
+    public List<BuyMug> ADS_APP;
+}
+
+public class BuyManager : MonoBehaviour
+{
+    public static BuyManager Instance;
+
+
+    public BuyMug1 bm1;
+    string mugInfo;
+    public Image buyMugSprite;
+    public Button buymug;
+    public Manager mg;
+
+    public enum lang
+    {
+        en=0,
+        de
+    }
+
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    void Start()
+    {
+        StartCoroutine(MugInformation());
+    }
+
+    IEnumerator MugInformation()
+    {
+        WWW www = new WWW("http://ads.example/MA4/api.php?btn_list");
+        yield return www;
+
+        if (String.IsNullOrEmpty(www.error))
+        {
+            mugInfo = www.text;
+            bm1 = JsonUtility.FromJson<BuyMug1>(mugInfo);
+           
+            ImageDownload();
+        }
+        else
+        {
+            buyMugSprite.transform.gameObject.SetActive(false);
+            Debug.Log("ERROR: " + www.error);
+            yield break;
+        }
+    }
+
+    public void ImageDownload()
+    {
+        BuyMug b1;
+        if (PlayerPrefs.GetInt("lang", 0) == 1)
+        {
+            b1 = bm1.ADS_APP.Find(x => x.language == "German" && x.index == mg.cupIndex+1);
+        }
+        else
+        {
+            b1 = bm1.ADS_APP.Find(x => x.language == "English" && x.index == mg.cupIndex+1);
+        }
+        if(b1!=null)
+        {
+            buyMugSprite.transform.gameObject.SetActive(true);
+            StartCoroutine(MugNumber(b1.Img,b1.Url)); 
+        }
+        else
+        {
+            buyMugSprite.transform.gameObject.SetActive(false);
+        }
+    }
+
+    IEnumerator MugNumber(string UrlImage,string urlOnClick)
+    {
+        WWW www = new WWW(UrlImage);
+        while (!www.isDone)
+            yield return null;
+
+        if (www.error == null)
+        {
+            Sprite sp = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+            buyMugSprite.sprite = sp;
+            buymug.onClick.RemoveAllListeners();
+            buymug.onClick.AddListener(() =>
+            {
+                Application.OpenURL(urlOnClick);
+            });
+        }
+    }
+}
