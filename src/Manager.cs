@@ -418,7 +418,7 @@ public class Manager : MonoBehaviour
     }
     public void HideQuickPanel()
     {
-        
+        quickPanel.gameObject.SetActive(false);
     }   
 
     public void ChangeColorCup2(string hexColor)
