@@ -178,7 +178,7 @@ public class AdsInformation : MonoBehaviour
         }
         else
         {
-            return ad1.ADS_APP[0];
+            return count == 1 ? ad1.ADS_APP[0] : null;
         }
 
     }

@@ -29,6 +29,6 @@ public class HelperMethods
         byte b = byte.Parse(hexstring.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
 
 
-        return new Color32(r, g, b, 1);
+        return new Color32(r, g, b, 255);
     }
 }

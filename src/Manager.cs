@@ -254,30 +254,34 @@ public class Manager : MonoBehaviour
         int language = 0;
         language = PlayerPrefs.GetInt("lang");
 
-        // The side and splash ads are always taken from AdsInformation, which overrides the
-        // addsInfo defaults set above.
+        // The side and splash ads are taken from AdsInformation, which overrides the addsInfo
+        // defaults set above. Where it lists no ad of that type and language, the default stays.
         if (language == 1)
         {
-            ADS_APPSide = AdsInformation.Instance.GetAds(AdsInformation.adType.Side, AdsInformation.lang.de);
+            ADS_APPSide = AdsInformation.Instance.GetAds(AdsInformation.adType.Side, AdsInformation.lang.de)
+                ?? new AdsCell { ad_image = sideAdImage, ad_url = sideAdURL };
 
             sideAdImage = ADS_APPSide.ad_image;
             sideAdURL = ADS_APPSide.ad_url;
 
 
-            ADS_APPSplash = AdsInformation.Instance.GetAds(AdsInformation.adType.Splash, AdsInformation.lang.de);
+            ADS_APPSplash = AdsInformation.Instance.GetAds(AdsInformation.adType.Splash, AdsInformation.lang.de)
+                ?? new AdsCell { ad_image = mainAdImage, ad_url = mainAdURL };
             mainAdImage = ADS_APPSplash.ad_image;
             mainAdURL = ADS_APPSplash.ad_url;
 
         }
         else
         {
-            ADS_APPSide = AdsInformation.Instance.GetAds(AdsInformation.adType.Side, AdsInformation.lang.en);
+            ADS_APPSide = AdsInformation.Instance.GetAds(AdsInformation.adType.Side, AdsInformation.lang.en)
+                ?? new AdsCell { ad_image = sideAdImage, ad_url = sideAdURL };
 
             sideAdImage = ADS_APPSide.ad_image;
             sideAdURL = ADS_APPSide.ad_url;
 
 
-            ADS_APPSplash = AdsInformation.Instance.GetAds(AdsInformation.adType.Splash, AdsInformation.lang.en);
+            ADS_APPSplash = AdsInformation.Instance.GetAds(AdsInformation.adType.Splash, AdsInformation.lang.en)
+                ?? new AdsCell { ad_image = mainAdImage, ad_url = mainAdURL };
             mainAdImage = ADS_APPSplash.ad_image;
             mainAdURL = ADS_APPSplash.ad_url;
 
@@ -779,6 +783,7 @@ public class Manager : MonoBehaviour
             myTex.SetPixels(c);
             myTex.wrapMode = TextureWrapMode.Clamp;
             myTex.Apply();
+            Destroy(cupMaterial.GetTexture("_MainTex"));
             cupMaterial.SetTexture("_MainTex", myTex);
             movieMaterial.SetTexture("_MainTex", myTex);
             
@@ -861,8 +866,10 @@ public class Manager : MonoBehaviour
         }
 
         targetTex.SetPixels(x1, myY, resizedTexture.width, resizedTexture.height, colors1);
+        Destroy(resizedTexture);
         targetTex.wrapMode = TextureWrapMode.Clamp;
         targetTex.Apply();
+        Destroy(cupMaterial.GetTexture("_MainTex"));
         cupMaterial.SetTexture("_MainTex", targetTex);
 
         if(cupIndex == 4 || cupIndex == 7)
@@ -902,6 +909,7 @@ public class Manager : MonoBehaviour
             float myKoef1 = (float)bgWidth / (float)maxSizeW;
             float myKoef2 = (float)bgHeight / (float)maxSizeH;
 
+            Destroy(myTex);
             myTex = LoadPNG(myPaths[0]);
             myTex.wrapMode = TextureWrapMode.Clamp;
             Rect rec = new Rect(0, 0, myTex.width, myTex.height);

@@ -32,6 +32,12 @@ public class AdsTests
         Assert.Equal((4, "https://shop.example/de/side"), Ad(manager.sideAd));
         Assert.Equal((5, "https://shop.example/de/splash"), Ad(manager.mainAd));
         Assert.Equal("https://shop.example/de/main-A", manager.addsInfo.mainAdUrlA);
+        // Without a German side ad on the server, the side ad is the one of ads_de.json.
+        AdsInformation.Instance.ac1.ADS_APP.RemoveAll(ad => ad.aid == 4);
+        manager.LoadTextureAds();
+        Scene.Run(0.2f);
+        Assert.Equal((0, "https://shop.example/de/side-1"), Ad(manager.sideAd));
+        Assert.Equal((5, "https://shop.example/de/splash"), Ad(manager.mainAd));
     }
 
     [Fact]

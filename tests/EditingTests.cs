@@ -70,6 +70,7 @@ public class EditingTests
         manager.ChangeColorCup2("#ff0000");
         Assert.Equal(Red, Scene.Rgb(manager.cupMaterial.color));
         Assert.Equal(Red, Scene.Rgb(manager.cupSideMaterial.GetColor("_Color")));
+        Assert.Equal(1f, manager.cupSideMaterial.GetColor("_Color").a);
         manager.ChangeCup(1);
         manager.ChangeColorCup2("0x0000ff");
         Assert.Equal((1f, 1f, 1f), Scene.Rgb(manager.cupMaterial.color));
@@ -96,9 +97,13 @@ public class EditingTests
         Scene.Answer("");
         manager.OpenFile();
         Assert.Same(texture, manager.cupMaterial.GetTexture("_MainTex"));
+        Texture2D image = manager.myTex;
         Scene.Answer(Scene.Png(4096, 100));
         manager.OpenFile();
         Assert.Equal((2048, 50), (manager.myTex.width, manager.myTex.height));
+        // The textures that the new image replaces are freed.
+        Assert.Throws<NullReferenceException>(() => image.GetPixels());
+        Assert.Throws<NullReferenceException>(() => ((Texture2D)texture).GetPixels());
     }
 
     [Fact]
@@ -120,7 +125,9 @@ public class EditingTests
         Manager manager = Scene.NewUser();
         Scene.Answer(Scene.Png(100, 50));
         manager.OpenFile();
+        Texture2D image = (Texture2D)manager.cupMaterial.GetTexture("_MainTex");
         manager.ResetImage();
+        Assert.Throws<NullReferenceException>(() => image.GetPixels());
         Assert.False(manager.imagePreview.gameObject.activeSelf);
         foreach (Material material in new[] { manager.cupMaterial, manager.movieMaterial, manager.last, manager.mug8 })
         {

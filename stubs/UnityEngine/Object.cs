@@ -26,6 +26,18 @@ namespace UnityEngine
             }
             return null;
         }
+
+        /// <summary>
+        /// The scripts destroy only textures: their pixels are freed, so a later use fails, as in
+        /// Unity. null is passed over.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            if (obj is Texture2D texture)
+            {
+                texture.pixels = null;
+            }
+        }
     }
 
     public class GameObject : Object
