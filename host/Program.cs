@@ -11,7 +11,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using VRCapture1;
 
 /// <summary>
 /// The start: builds the scene that Unity would load, runs about 60 frames a second and takes typed
@@ -167,7 +166,7 @@ public class Program
         recorder.mainCamera = camera.AddComponent<Camera>();
         recorder.ScreenshotcameraRenderTexture = new RenderTexture(574, 574, 24);
         Camera uiCamera = new GameObject("UI Camera").AddComponent<Camera>();
-        new GameObject("VRCapture").AddComponent<VRCapture>();
+        new GameObject("VRCapture").AddComponent<VRCapture.VRCapture>();
 
         GameObject[] allcup = new GameObject[16];
         for (int i = 0; i < allcup.Length; i++)

@@ -1086,7 +1086,7 @@ public class Manager : MonoBehaviour
         // Capture starts half a second after the camera and resolution change, so early frames do
         // not show the old layout.
         yield return new WaitForSeconds(0.5f);
-        VRCapture1.VRCapture.Instance.StartCapture();
+        VRCapture.VRCapture.Instance.StartCapture();
         // Start Capture
         while (Time.realtimeSinceStartup <= RecordTime + timeStart)
         {
@@ -1100,7 +1100,7 @@ public class Manager : MonoBehaviour
             yield return null;
         }
         movieDirectory = new FileInfo(saveGifFile).Directory.FullName;
-        VRCapture1.VRCapture.Instance.StopCapture();
+        VRCapture.VRCapture.Instance.StopCapture();
         switchBack = true;
         movieRecord = false;
     }
@@ -1132,8 +1132,8 @@ public class Manager : MonoBehaviour
         // name directly.
         movieDirectory = movieDirectory + "\\";
         movieFilename = movieFilename + string.Empty;
-        VRCapture1.VRCommonUtils.sFileName = movieFilename;
-        VRCapture1.VRCommonUtils.MY_DOCUMENTS_PATH = movieDirectory;
+        VRCapture.VRCommonUtils.sFileName = movieFilename;
+        VRCapture.VRCommonUtils.MY_DOCUMENTS_PATH = movieDirectory;
         Debug.Log("Mp4 recording: " + movieDirectory + " " + movieFilename);
 
         StartCoroutine(WaitForMovieCamera());

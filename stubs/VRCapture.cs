@@ -1,4 +1,4 @@
-// Stand-in for the VRCapture video-capture plug-in (VRCapture1): while it runs it takes Camera.main's
+// Stand-in for the VRCapture video-capture plug-in: while it runs it takes Camera.main's
 // frames from the renderer stand-in and pipes them to Debian's ffmpeg, which encodes
 // MY_DOCUMENTS_PATH + sFileName + ".mp4".
 using System.Diagnostics;
@@ -7,7 +7,7 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using UnityEngine;
 
-namespace VRCapture1
+namespace VRCapture
 {
     public static class VRCommonUtils
     {
