@@ -143,42 +143,42 @@ public class AdsInformation : MonoBehaviour
 
 
 
-    public AdsCell GetAds(adType aT, lang ln)
+    public AdsCell GetAds(adType type, lang language)
     {
-        AdsCell1 ad1 = new AdsCell1();
-        if (aT == adType.Side)
+        AdsCell1 ads = new AdsCell1();
+        if (type == adType.Side)
         {
-            if (ln == lang.de)
+            if (language == lang.de)
             {
-                ad1.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "German" && x.ad_type == "Side ad");
+                ads.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "German" && x.ad_type == "Side ad");
             }
             else
             {
-                ad1.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "English" && x.ad_type == "Side ad");
+                ads.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "English" && x.ad_type == "Side ad");
             }
         }
         else
         {
-            if (ln == lang.de)
+            if (language == lang.de)
             {
-                ad1.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "German" && x.ad_type == "Splash ad");
+                ads.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "German" && x.ad_type == "Splash ad");
             }
             else
             {
-                ad1.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "English" && x.ad_type == "Splash ad");
+                ads.ADS_APP = ac1.ADS_APP.FindAll(x => x.ad_lang == "English" && x.ad_type == "Splash ad");
             }
 
 
         }
-        int count = ad1.ADS_APP.Count;
+        int count = ads.ADS_APP.Count;
 
         if (count > 1)
         {
-            return ad1.ADS_APP[UnityEngine.Random.Range(0, count)];
+            return ads.ADS_APP[UnityEngine.Random.Range(0, count)];
         }
         else
         {
-            return count == 1 ? ad1.ADS_APP[0] : null;
+            return count == 1 ? ads.ADS_APP[0] : null;
         }
 
     }

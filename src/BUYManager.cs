@@ -72,19 +72,19 @@ public class BuyManager : MonoBehaviour
 
     public void ImageDownload()
     {
-        BuyMug b1;
+        BuyMug mug;
         if (PlayerPrefs.GetInt("lang", 0) == 1)
         {
-            b1 = bm1.ADS_APP.Find(x => x.language == "German" && x.index == mg.cupIndex+1);
+            mug = bm1.ADS_APP.Find(x => x.language == "German" && x.index == mg.cupIndex+1);
         }
         else
         {
-            b1 = bm1.ADS_APP.Find(x => x.language == "English" && x.index == mg.cupIndex+1);
+            mug = bm1.ADS_APP.Find(x => x.language == "English" && x.index == mg.cupIndex+1);
         }
-        if(b1!=null)
+        if(mug!=null)
         {
             buyMugSprite.transform.gameObject.SetActive(true);
-            StartCoroutine(MugNumber(b1.Img,b1.Url)); 
+            StartCoroutine(LoadBuyButton(mug.Img,mug.Url)); 
         }
         else
         {
@@ -92,20 +92,20 @@ public class BuyManager : MonoBehaviour
         }
     }
 
-    IEnumerator MugNumber(string UrlImage,string urlOnClick)
+    IEnumerator LoadBuyButton(string imageUrl, string clickUrl)
     {
-        WWW www = new WWW(UrlImage);
+        WWW www = new WWW(imageUrl);
         while (!www.isDone)
             yield return null;
 
         if (www.error == null)
         {
-            Sprite sp = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
-            buyMugSprite.sprite = sp;
+            Sprite sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+            buyMugSprite.sprite = sprite;
             buymug.onClick.RemoveAllListeners();
             buymug.onClick.AddListener(() =>
             {
-                Application.OpenURL(urlOnClick);
+                Application.OpenURL(clickUrl);
             });
         }
     }

@@ -11,11 +11,11 @@ public class ClickableAd : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        StartCoroutine(GetAdsID());
+        StartCoroutine(ReportClick());
         Application.OpenURL(getMeUrl);
 
     }
-	IEnumerator GetAdsID()
+	IEnumerator ReportClick()
 	{
 		WWW www = new WWW("http://ads.example/MA4/api.php?advert_id="+id);
 		yield return www;

@@ -167,11 +167,11 @@ public class Manager : MonoBehaviour
         WWW www = new WWW(url);
 
         yield return www;
-        // On an error the ad data stays unchanged. Processjson only runs when the download
+        // On an error the ad data stays unchanged. ProcessJson only runs when the download
         // succeeded.
         if (string.IsNullOrEmpty(www.error))
         {
-            Processjson(www.text);
+            ProcessJson(www.text);
             
         }
         else
@@ -192,7 +192,7 @@ public class Manager : MonoBehaviour
         Application.OpenURL("https://www.mugstudio.example/virtual-mug-animator-mock-free-software-download/");
     }
 
-    IEnumerator isDownloading(string url)
+    IEnumerator DownloadLogo(string url)
     {
         WWW www = new WWW(url);
 
@@ -208,36 +208,36 @@ public class Manager : MonoBehaviour
         www = null;
     }
 
-    void Processjson(string jsonString)
+    void ProcessJson(string jsonString)
     {
-        StartCoroutine(isDownloading("https://www.mugstudio.example/MugAnimator30/logo2.png"));
+        StartCoroutine(DownloadLogo("https://www.mugstudio.example/MugAnimator30/logo2.png"));
         // Each listed key must exist in the JSON. LitJson indexing throws on a missing key, and
         // addsInfo is then left as it was.
-        JsonData jsonvale = JsonMapper.ToObject(jsonString);
+        JsonData jsonValue = JsonMapper.ToObject(jsonString);
 
-        AddsInfo Info = new AddsInfo();
+        AddsInfo info = new AddsInfo();
 
-        Info.mainAdA = jsonvale["mainAdA"].ToString();
-        Info.mainAdUrlA = jsonvale["mainAdUrlA"].ToString();
-        Info.mainAdB = jsonvale["mainAdB"].ToString();
-        Info.mainAdUrlB = jsonvale["mainAdUrlB"].ToString();
-        Info.mainAdC = jsonvale["mainAdC"].ToString();
-        Info.mainAdUrlC = jsonvale["mainAdUrlC"].ToString();
+        info.mainAdA = jsonValue["mainAdA"].ToString();
+        info.mainAdUrlA = jsonValue["mainAdUrlA"].ToString();
+        info.mainAdB = jsonValue["mainAdB"].ToString();
+        info.mainAdUrlB = jsonValue["mainAdUrlB"].ToString();
+        info.mainAdC = jsonValue["mainAdC"].ToString();
+        info.mainAdUrlC = jsonValue["mainAdUrlC"].ToString();
 
-        Info.sideAd1 = jsonvale["sideAd1"].ToString();
-        Info.sideAdUrl1 = jsonvale["sideAdUrl1"].ToString();
-        Info.sideAd2 = jsonvale["sideAd2"].ToString();
-        Info.sideAdUrl2 = jsonvale["sideAdUrl2"].ToString();
-        Info.sideAd3 = jsonvale["sideAd3"].ToString();
-        Info.sideAdUrl3 = jsonvale["sideAdUrl3"].ToString();
-        Info.sideAd4 = jsonvale["sideAd4"].ToString();
-        Info.sideAdUrl4 = jsonvale["sideAdUrl4"].ToString();
-        Info.sideAd5 = jsonvale["sideAd5"].ToString();
-        Info.sideAdUrl5 = jsonvale["sideAdUrl5"].ToString();
+        info.sideAd1 = jsonValue["sideAd1"].ToString();
+        info.sideAdUrl1 = jsonValue["sideAdUrl1"].ToString();
+        info.sideAd2 = jsonValue["sideAd2"].ToString();
+        info.sideAdUrl2 = jsonValue["sideAdUrl2"].ToString();
+        info.sideAd3 = jsonValue["sideAd3"].ToString();
+        info.sideAdUrl3 = jsonValue["sideAdUrl3"].ToString();
+        info.sideAd4 = jsonValue["sideAd4"].ToString();
+        info.sideAdUrl4 = jsonValue["sideAdUrl4"].ToString();
+        info.sideAd5 = jsonValue["sideAd5"].ToString();
+        info.sideAdUrl5 = jsonValue["sideAdUrl5"].ToString();
 
-        Info.appversion = jsonvale["appversion"].ToString();
+        info.appversion = jsonValue["appversion"].ToString();
 
-        addsInfo = Info;
+        addsInfo = info;
     }
     public void LoadTextureAds()
     {
@@ -349,7 +349,7 @@ public class Manager : MonoBehaviour
     public void ChangeCup(int num)
     {
         cupIndex = num;
-        bool sixthFeatureTime = false;
+        bool restartVideo = false;
         Color color = new Color(1, 1, 1);
         cupMaterial.SetColor("_Color", color);
         cup2ColorPanel.gameObject.SetActive(false);
@@ -387,10 +387,10 @@ public class Manager : MonoBehaviour
 
         if (num == 9)
         {
-            sixthFeatureTime = true;
+            restartVideo = true;
         }
         // The video on model 9 is restarted so that its animation starts from the beginning.
-        if (sixthFeatureTime && mugObject.GetComponentInChildren<VideoPlayer>() != null)
+        if (restartVideo && mugObject.GetComponentInChildren<VideoPlayer>() != null)
         {
             mugObject.GetComponentInChildren<VideoPlayer>().Stop();
             mugObject.GetComponentInChildren<VideoPlayer>().Play();
@@ -407,10 +407,10 @@ public class Manager : MonoBehaviour
 
         // The workbench keeps a fixed height of 143 and takes its width from the texture aspect.
         // Example: 2048 * 143 / 870 = 336.6, truncated to 336.
-        int maxheightTmp = 143;
-        float t1 = (float)maxSizeW * maxheightTmp / (float)maxSizeH;
-        int splPRWTmp = (int)t1;
-        workbench.GetComponent<RectTransform>().sizeDelta = new Vector2(splPRWTmp, maxheightTmp);
+        int workbenchHeight = 143;
+        float t1 = (float)maxSizeW * workbenchHeight / (float)maxSizeH;
+        int workbenchWidth = (int)t1;
+        workbench.GetComponent<RectTransform>().sizeDelta = new Vector2(workbenchWidth, workbenchHeight);
 
         FindObjectOfType<BuyManager>().ImageDownload();
     }
@@ -437,9 +437,9 @@ public class Manager : MonoBehaviour
         }
         else
         {
-            Color color1 = HelperMethods.Parse(hexColor);
+            Color color = HelperMethods.Parse(hexColor);
 
-            cupSideMaterial.SetColor("_Color", color1);
+            cupSideMaterial.SetColor("_Color", color);
         }
 
     }
@@ -539,29 +539,29 @@ public class Manager : MonoBehaviour
             // 2048 x 500 and is not reduced further.
             if (tex.width > maxSizeW)
             {
-                float k1 = (float)maxSizeW / (float)tex.width;
-                int newWidth1 = maxSizeW;
-                int newHeight1 = (int)(tex.height * k1);
-                TextureScale.Bilinear(tex, newWidth1, newHeight1);
+                float scale = (float)maxSizeW / (float)tex.width;
+                int newWidth = maxSizeW;
+                int newHeight = (int)(tex.height * scale);
+                TextureScale.Bilinear(tex, newWidth, newHeight);
                 tex.Apply();
             }
             if (tex.height > maxSizeH)
             {
-                float k1 = (float)maxSizeH / (float)tex.height;
-                int newHeight1 = maxSizeH;
-                int newWidth1 = (int)(tex.width * k1);
-                if (newWidth1 > maxSizeW)
+                float scale = (float)maxSizeH / (float)tex.height;
+                int newHeight = maxSizeH;
+                int newWidth = (int)(tex.width * scale);
+                if (newWidth > maxSizeW)
                 {
-                    newWidth1 = maxSizeW;
+                    newWidth = maxSizeW;
                 }
-                TextureScale.Bilinear(tex, newWidth1, newHeight1);
+                TextureScale.Bilinear(tex, newWidth, newHeight);
                 tex.Apply();
             }
         }
 
         return tex;
     }
-    float getRotationTime()
+    float GetRotationTime()
     {
         float speed = speedSlider.value;
         // The slider is in degrees per second, which matches the Rotate call in Update, so one
@@ -601,17 +601,17 @@ public class Manager : MonoBehaviour
         if (qualityChosen == 1)
         {
             // 6 fps
-            recorder.StartRecording(saveGifFile, (int)getRotationTime(), 6, 574, 574, 20);
+            recorder.StartRecording(saveGifFile, (int)GetRotationTime(), 6, 574, 574, 20);
         }
         if (qualityChosen == 2)
         {
             // 20 fps
-            recorder.StartRecording(saveGifFile, (int)getRotationTime(), 20, 574, 574, 10);
+            recorder.StartRecording(saveGifFile, (int)GetRotationTime(), 20, 574, 574, 10);
         }
         if (qualityChosen == 3)
         {
             // 24 fps
-            recorder.StartRecording(saveGifFile, (int)getRotationTime(), 24, 574, 574, 5);
+            recorder.StartRecording(saveGifFile, (int)GetRotationTime(), 24, 574, 574, 5);
         }
         // wait until processing is over
         while (recorder.isRecording)
@@ -796,8 +796,8 @@ public class Manager : MonoBehaviour
         int bgWidth = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.x;
         int bgHeight = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.y;
 
-        float myKoef1 = (float)maxSizeW / (float)bgWidth;
-        float myKoef2 = (float)maxSizeH / (float)bgHeight;
+        float scaleX = (float)maxSizeW / (float)bgWidth;
+        float scaleY = (float)maxSizeH / (float)bgHeight;
 
         float myHeightK = (float)bgHeight / (float)maxSizeH;
 
@@ -807,34 +807,34 @@ public class Manager : MonoBehaviour
         // the mug texture matches what the user sees on the workbench.
         Texture2D resizedTexture =
             ScaleTexture(this.myTex,
-                (int)(this.imagePreview.GetComponent<RectTransform>().sizeDelta.x * myKoef1),
-                (int)(this.imagePreview.GetComponent<RectTransform>().sizeDelta.y * myKoef2)
+                (int)(this.imagePreview.GetComponent<RectTransform>().sizeDelta.x * scaleX),
+                (int)(this.imagePreview.GetComponent<RectTransform>().sizeDelta.y * scaleY)
                 );
 
-        Color[] colors1 = resizedTexture.GetPixels();
-        Color[] colors2 = targetTex.GetPixels();
-        for (int i = 0; i < colors2.Length; i++)
+        Color[] imageColors = resizedTexture.GetPixels();
+        Color[] targetColors = targetTex.GetPixels();
+        for (int i = 0; i < targetColors.Length; i++)
         {
-            colors2[i] = transparentColor;
+            targetColors[i] = transparentColor;
         }
-        targetTex.SetPixels(colors2);
+        targetTex.SetPixels(targetColors);
         targetTex.Apply();
 
         // Pixels with alpha at or below 0.1 are forced fully transparent, so faint edge noise does
         // not print as a tint on the mug.
-        for (int i = 0; i < colors1.Length; ++i)
+        for (int i = 0; i < imageColors.Length; ++i)
         {
-            if (colors1[i].a <= 0.1f)
+            if (imageColors[i].a <= 0.1f)
             {
-                colors1[i] = transparentColor;
+                imageColors[i] = transparentColor;
             }
         }
 
         // The preview offset is given in workbench units and is scaled into texture pixels.
-        // Example: workbench width 344 with maxSizeW 2048 gives myKoef1 of about 5.95, so x = 50
+        // Example: workbench width 344 with maxSizeW 2048 gives scaleX of about 5.95, so x = 50
         // becomes x1 = 297.
-        int x1 = (int)(x * myKoef1);
-        int y1 = (int)(-y * myKoef2);
+        int x1 = (int)(x * scaleX);
+        int y1 = (int)(-y * scaleY);
 
 
         // Clamping keeps the pasted block inside the target, because SetPixels with a block that
@@ -851,21 +851,21 @@ public class Manager : MonoBehaviour
 
         // Texture rows count upward from the bottom, while UI y grows downward, so the offset is
         // negated and measured from the top. Example: maxSizeH 870, image height 300, y1 100 gives
-        // myY = 870 - 300 - 100 = 470.
-        int myY = maxSizeH - resizedTexture.height - y1;
-        if (myY < 0)
+        // targetY = 870 - 300 - 100 = 470.
+        int targetY = maxSizeH - resizedTexture.height - y1;
+        if (targetY < 0)
         {
-            myY = 0;
+            targetY = 0;
         }
 
         // This upper clamp runs after the lower one, so an image taller than maxSizeH ends with a
-        // negative myY.
-        if (myY >= (maxSizeH - resizedTexture.height))
+        // negative targetY.
+        if (targetY >= (maxSizeH - resizedTexture.height))
         {
-            myY = (maxSizeH - resizedTexture.height);
+            targetY = (maxSizeH - resizedTexture.height);
         }
 
-        targetTex.SetPixels(x1, myY, resizedTexture.width, resizedTexture.height, colors1);
+        targetTex.SetPixels(x1, targetY, resizedTexture.width, resizedTexture.height, imageColors);
         Destroy(resizedTexture);
         targetTex.wrapMode = TextureWrapMode.Clamp;
         targetTex.Apply();
@@ -906,8 +906,8 @@ public class Manager : MonoBehaviour
             int bgHeight = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.y;
             Debug.Log("WB size: " + bgWidth + " " + bgHeight);
 
-            float myKoef1 = (float)bgWidth / (float)maxSizeW;
-            float myKoef2 = (float)bgHeight / (float)maxSizeH;
+            float scaleX = (float)bgWidth / (float)maxSizeW;
+            float scaleY = (float)bgHeight / (float)maxSizeH;
 
             Destroy(myTex);
             myTex = LoadPNG(myPaths[0]);
@@ -916,8 +916,8 @@ public class Manager : MonoBehaviour
 
             // Texture pixels are turned into workbench units, the inverse of the factors used in
             // RedrawTexture. The two must stay reciprocal, or a redraw will not match the preview.
-            int updatedWidth = (int)(myTex.width * myKoef1);
-            int updatedHeight = (int)(myTex.height * myKoef2);
+            int updatedWidth = (int)(myTex.width * scaleX);
+            int updatedHeight = (int)(myTex.height * scaleY);
 
             // The file is loaded a second time, so the sprite and myTex are separate textures of
             // the same size.
