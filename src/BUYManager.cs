@@ -64,7 +64,7 @@ public class BuyManager : MonoBehaviour
         }
         else
         {
-            buyMugSprite.transform.gameObject.SetActive(false);
+            buyMugSprite.gameObject.SetActive(false);
             Debug.Log("ERROR: " + www.error);
             yield break;
         }
@@ -73,7 +73,7 @@ public class BuyManager : MonoBehaviour
     public void ImageDownload()
     {
         BuyMug mug;
-        if (PlayerPrefs.GetInt("lang", 0) == 1)
+        if (PlayerPrefs.GetInt("lang", 0) == (int)lang.de)
         {
             mug = bm1.ADS_APP.Find(x => x.language == "German" && x.index == mg.cupIndex+1);
         }
@@ -83,12 +83,12 @@ public class BuyManager : MonoBehaviour
         }
         if(mug!=null)
         {
-            buyMugSprite.transform.gameObject.SetActive(true);
+            buyMugSprite.gameObject.SetActive(true);
             StartCoroutine(LoadBuyButton(mug.Img,mug.Url)); 
         }
         else
         {
-            buyMugSprite.transform.gameObject.SetActive(false);
+            buyMugSprite.gameObject.SetActive(false);
         }
     }
 

@@ -142,8 +142,7 @@ public class Manager : MonoBehaviour
     /// </summary>
     IEnumerator GetAds()
     {
-        int language  = 0;
-        language = PlayerPrefs.GetInt("lang");
+        int language = PlayerPrefs.GetInt("lang");
         if (language == 1)
         {
             hostUrl = "http://www.mugstudio.example/MugAnimator30/";
@@ -251,8 +250,7 @@ public class Manager : MonoBehaviour
         string mainAdImage = addsInfo.mainAdA;
         string mainAdURL = addsInfo.mainAdUrlA;
         
-        int language = 0;
-        language = PlayerPrefs.GetInt("lang");
+        int language = PlayerPrefs.GetInt("lang");
 
         // The side and splash ads are taken from AdsInformation, which overrides the addsInfo
         // defaults set above. Where it lists no ad of that type and language, the default stays.
@@ -408,8 +406,7 @@ public class Manager : MonoBehaviour
         // The workbench keeps a fixed height of 143 and takes its width from the texture aspect.
         // Example: 2048 * 143 / 870 = 336.6, truncated to 336.
         int workbenchHeight = 143;
-        float t1 = (float)maxSizeW * workbenchHeight / (float)maxSizeH;
-        int workbenchWidth = (int)t1;
+        int workbenchWidth = (int)((float)maxSizeW * workbenchHeight / maxSizeH);
         workbench.GetComponent<RectTransform>().sizeDelta = new Vector2(workbenchWidth, workbenchHeight);
 
         FindObjectOfType<BuyManager>().ImageDownload();
@@ -539,7 +536,7 @@ public class Manager : MonoBehaviour
             // 2048 x 500 and is not reduced further.
             if (tex.width > maxSizeW)
             {
-                float scale = (float)maxSizeW / (float)tex.width;
+                float scale = (float)maxSizeW / tex.width;
                 int newWidth = maxSizeW;
                 int newHeight = (int)(tex.height * scale);
                 TextureScale.Bilinear(tex, newWidth, newHeight);
@@ -547,7 +544,7 @@ public class Manager : MonoBehaviour
             }
             if (tex.height > maxSizeH)
             {
-                float scale = (float)maxSizeH / (float)tex.height;
+                float scale = (float)maxSizeH / tex.height;
                 int newHeight = maxSizeH;
                 int newWidth = (int)(tex.width * scale);
                 if (newWidth > maxSizeW)
@@ -749,8 +746,6 @@ public class Manager : MonoBehaviour
     Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
     {
         Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, false); 
-        float incX = (1.0f / (float)targetWidth);
-        float incY = (1.0f / (float)targetHeight);
         for (int i = 0; i < result.height; ++i)
         {
             for (int j = 0; j < result.width; ++j)
@@ -774,7 +769,6 @@ public class Manager : MonoBehaviour
             // This local shadows the myTex field, so a reset never discards the image that was
             // loaded.
             Texture2D myTex = new Texture2D(maxSizeW, maxSizeH, TextureFormat.RGBA32, false);
-            transparentColor = new Color(1, 1, 1, 0);
             Color[] c = myTex.GetPixels();
             for (int i = 0; i < c.Length; i++)
             {
@@ -796,10 +790,8 @@ public class Manager : MonoBehaviour
         int bgWidth = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.x;
         int bgHeight = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.y;
 
-        float scaleX = (float)maxSizeW / (float)bgWidth;
-        float scaleY = (float)maxSizeH / (float)bgHeight;
-
-        float myHeightK = (float)bgHeight / (float)maxSizeH;
+        float scaleX = (float)maxSizeW / bgWidth;
+        float scaleY = (float)maxSizeH / bgHeight;
 
         Texture2D targetTex = new Texture2D(maxSizeW, maxSizeH, TextureFormat.RGBA32, true);
 
@@ -906,8 +898,8 @@ public class Manager : MonoBehaviour
             int bgHeight = (int)this.workbench.GetComponent<RectTransform>().sizeDelta.y;
             Debug.Log("WB size: " + bgWidth + " " + bgHeight);
 
-            float scaleX = (float)bgWidth / (float)maxSizeW;
-            float scaleY = (float)bgHeight / (float)maxSizeH;
+            float scaleX = (float)bgWidth / maxSizeW;
+            float scaleY = (float)bgHeight / maxSizeH;
 
             Destroy(myTex);
             myTex = LoadPNG(myPaths[0]);
@@ -1131,7 +1123,6 @@ public class Manager : MonoBehaviour
         // Adds the Windows path separator, since the capture settings join the directory and file
         // name directly.
         movieDirectory = movieDirectory + "\\";
-        movieFilename = movieFilename + string.Empty;
         VRCapture.VRCommonUtils.sFileName = movieFilename;
         VRCapture.VRCommonUtils.MY_DOCUMENTS_PATH = movieDirectory;
         Debug.Log("Mp4 recording: " + movieDirectory + " " + movieFilename);
